@@ -36,10 +36,7 @@ public static class Host {
 
 	public static void Command (string line) {
 		var w = line.Split (' ', System.StringSplitOptions.RemoveEmptyEntries);
-		if (w.Length == 0) {
-			return;
-		}
-		string error = Input (w [0], w.Skip (1).ToArray ());
+		string error = w.Length == 0 ? "" : Input (w, w.Length > 1 ? w [1] : "");
 		if (error != null) {
 			Console.WriteLine (error);
 			return;
@@ -52,14 +49,13 @@ public static class Host {
 	}
 
 	// Hands the command on to the scene; what it can't be is said instead.
-	static string Input (string command, string[] a) {
-		string arg = a.FirstOrDefault () ?? "";
+	static string Input (string[] w, string arg) {
 		var driven = car == null ? null : car.GetComponent<RCCCarControllerV2> ();
-		switch (command) {
+		switch (w [0]) {
 		case "click":
-			var menu = (MonoBehaviour) (Object.FindObjectOfType (typeof (MainMenu)) ?? Object.FindObjectOfType (typeof (Popwindows)));
-			var button = menu == null ? null : menu.GetType ().GetMethod (arg);
-			if (button == null || button.GetParameters ().Length > 0) {
+			MonoBehaviour menu = MainMenu.instance != null ? MainMenu.instance : Popwindows.instance;
+			var button = menu == null ? null : menu.GetType ().GetMethod (arg, System.Type.EmptyTypes);
+			if (button == null) {
 				return "no button " + arg + " here";
 			}
 			button.Invoke (menu, null);
@@ -90,24 +86,26 @@ public static class Host {
 		case "wheels":
 		case "gear":
 		case "checkpoint":
-			// The player drives the car through its controller, while it lets the player drive.
-			return driven == null || !driven.canControl ? "no car to drive here" : Drive (command, a, driven);
+			break;
+		default:
+			return "unknown command: " + w [0];
 		}
-		return "unknown command: " + command;
-	}
-
-	static string Drive (string command, string[] a, RCCCarControllerV2 driven) {
-		var game = car.GetComponent<GameController> ();
-		if (command == "gear") {
-			driven.reverseGear = a.FirstOrDefault () == "reverse";
-		} else if (command == "wheels" && a.Length == 4) {
+		// The player drives the car through its controller, while it lets the player drive.
+		if (driven == null || !driven.canControl) {
+			return "no car to drive here";
+		}
+		var game = GameController.ins;
+		var next = game.checkPoints.FirstOrDefault (c => c != null);
+		if (w [0] == "gear") {
+			driven.reverseGear = arg == "reverse";
+		} else if (w [0] == "wheels" && w.Length == 5) {
 			for (int i = 0; i < 4; i++) {
-				game.wheels [i].ground = a [i] == "Parking" ? parking : a [i] == "Road" ? road : null;
+				game.wheels [i].ground = w [i + 1] == "Parking" ? parking : w [i + 1] == "Road" ? road : null;
 			}
-		} else if (command == "checkpoint" && game.checkPoints.Any (c => c != null)) {
-			car.SendMessage ("OnTriggerEnter", game.checkPoints.First (c => c != null).GetComponent<Collider> ());
+		} else if (w [0] == "checkpoint" && next != null) {
+			car.SendMessage ("OnTriggerEnter", next.GetComponent<Collider> ());
 		} else {
-			return command == "wheels" ? "wheels takes four grounds: Parking, Road or none" : "no checkpoint left";
+			return "wheels takes four grounds: Parking, Road or none; checkpoint needs one left";
 		}
 		return null;
 	}
@@ -148,7 +146,6 @@ public static class Host {
 		p.PauseScore = TextOf ("PauseScore");
 		p.TotalScore = TextOf ("TotalScore");
 		p.pausebtn = New ("pausebtn").AddComponent<Button> ();
-		p.gearShift = New ("gearShift").AddComponent<Toggle> ();
 		p.clip = new AnimationClip { length = 1 };
 
 		car = New ("Car", "Player");
@@ -225,14 +222,13 @@ public static class Host {
 		Console.WriteLine (string.Join (" | ", see));
 
 		var state = new List<string> { "time " + Time.timeScale, "volume " + AudioListener.volume, "steering " + PlayerPrefs.GetString ("optSteering"), "score " + PlayerPrefs.GetInt ("PlayerScore") };
-		var menu = Object.FindObjectOfType (typeof (MainMenu)) as MainMenu;
-		if (menu != null) {
-			var sprite = menu.volumeBtn.GetComponent<Image> ().sprite;
+		if (MainMenu.instance != null) {
+			var sprite = MainMenu.instance.volumeBtn.GetComponent<Image> ().sprite;
 			state.Add ("sprite " + (sprite == null ? "none" : sprite.name));
 		}
 		var p = Popwindows.instance;
 		if (p != null) {
-			var g = car.GetComponent<GameController> ();
+			var g = GameController.ins;
 			var driven = car.GetComponent<RCCCarControllerV2> ();
 			state.Add ("pause button " + (p.pausebtn.interactable ? "on" : "off"));
 			state.Add ("controls " + (driven.canControl ? "on" : "off") + (driven.reverseGear ? ", reverse gear" : ""));
