@@ -68,9 +68,6 @@ namespace MadLevelManager {
 		public List<Group> groups = new List<Group> ();
 		public List<Level> levels = new List<Level> ();
 
-		/// <summary>
-		/// Lines "group ID NAME" and "level NAME TYPE GROUP-ID ORDER [ARGUMENTS]"; # starts a comment.
-		/// </summary>
 		public static MadLevelConfiguration Load () {
 			var c = new MadLevelConfiguration ();
 			foreach (var line in File.ReadAllLines (Path.Combine (AppContext.BaseDirectory, "levels.txt"))) {
