@@ -221,9 +221,13 @@ public class JobTests {
 		Run ("wait 1");
 		Assert.True (p.pause.activeSelf);
 		Assert.Equal (0, Time.timeScale);
+		Run ("crash", "crash", "wait 2");
+		Assert.False (p.fail.activeSelf);
 		Run ("click resume");
 		Assert.True (p.pausebtn.interactable && !p.pause.activeSelf);
 		Assert.Equal (1, Time.timeScale);
+		Run ("wait 1");
+		Assert.True (p.fail.activeSelf);
 		Run ("click Pause", "wait 1", "click menu");
 		Assert.Equal (1, Time.timeScale);
 	}
