@@ -30,7 +30,7 @@ namespace UnityEngine {
 			if (pending != null) {
 				Load ();
 			}
-			var live = objects.Where (g => g.activeSelf && g != null).SelectMany (g => g.components).OfType<MonoBehaviour> ().ToList ();
+			var live = Live ().OfType<MonoBehaviour> ().ToList ();
 			foreach (var b in live) {
 				if (!b.started && b.isActiveAndEnabled) {
 					b.started = true;
@@ -67,6 +67,11 @@ namespace UnityEngine {
 			foreach (var b in objects.SelectMany (g => g.components).OfType<MonoBehaviour> ().ToList ()) {
 				b.Call ("Awake");
 			}
+		}
+
+		// The components of the loaded scene's live, active objects.
+		internal static IEnumerable<Component> Live () {
+			return objects.Where (g => g.activeSelf && g != null).SelectMany (g => g.components);
 		}
 
 		internal static void Start (MonoBehaviour owner, IEnumerator body) {
@@ -119,7 +124,7 @@ namespace UnityEngine {
 			}
 		}
 		public static Object FindObjectOfType (Type type) {
-			return Engine.objects.Where (g => g.activeSelf && g != null).SelectMany (g => g.components).FirstOrDefault (type.IsInstanceOfType);
+			return Engine.Live ().FirstOrDefault (type.IsInstanceOfType);
 		}
 	}
 
