@@ -71,7 +71,7 @@ public class Popwindows : MonoBehaviour {
 			allAdsObj.showAllAds ("loading");
 		}
 		// AdOnes is static, so the entry ad runs once per app session, across scene reloads.
-		if (!AdOnes) {
+		if (!AdOnes && !adsOff) {
 			allAdsObj.showAllAds("entry");
 			AdOnes = true;
 		}
@@ -100,6 +100,9 @@ public class Popwindows : MonoBehaviour {
 
 	}
 	public void LevelFail(){
+		if(gameEnd){
+			return;
+		}
 		if(!adsOff){
 			allAdsObj.showAllAds("fail");
 		}
@@ -120,6 +123,9 @@ public class Popwindows : MonoBehaviour {
 		
 	}
 	public void LevelUp(){
+		if(gameEnd){
+			return;
+		}
 		if(!adsOff){
 			allAdsObj.showAllAds("success");
 		}

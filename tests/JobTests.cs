@@ -121,6 +121,9 @@ public class JobTests {
 		Assert.True (p.players [1].GetComponent<GameController> ().reverse);
 		Assert.True (GameController.ins.checkPoints [0].GetComponent<Active> ().active);
 		Assert.DoesNotContain ("ad: entry", Run ("click restart"));
+		Popwindows.AdOnes = false;
+		GameDataExample.IsBoostPurchased = true;
+		Assert.DoesNotContain ("ad:", Run ("click restart"));
 	}
 
 	[Fact]
@@ -177,13 +180,14 @@ public class JobTests {
 	public void CrashesCostHealthAndFailTheLevelAtZero () {
 		var g = Play ("Level1");
 		var p = Popwindows.instance;
-		Run ("crash");
+		Run ("checkpoint", "checkpoint", "wheels Parking Parking Parking Parking", "crash");
 		Assert.Equal ((100, 0f), (g.health, g.damage.fillAmount));
 		Assert.False (p.gameEnd);
 		Run ("crash");
 		Assert.False (g.GetComponent<RCCCarControllerV2> ().canControl || p.RccCanvas.activeSelf || p.fail.activeSelf);
-		Run ("wait 1");
-		Assert.True (p.fail.activeSelf);
+		Run ("wait 2");
+		Assert.True (p.fail.activeSelf && !p.success.activeSelf);
+		Assert.DoesNotContain ("ad: fail", Run ("crash"));
 	}
 
 	[Fact]
