@@ -151,10 +151,10 @@ public class MainMenu : MonoBehaviour {
 		if (AudioListener.volume > 0) {
 			
 			AudioListener.volume = 0;
-			volumeBtn.GetComponent<Image>().sprite = Resources.Load <Sprite>("off") as Sprite;
+			volumeBtn.GetComponent<Image>().sprite = Resources.Load <Sprite>("off");
 		} else { 
 			AudioListener.volume = 1;
-			volumeBtn.GetComponent<Image>().sprite = Resources.Load <Sprite>("on") as Sprite;
+			volumeBtn.GetComponent<Image>().sprite = Resources.Load <Sprite>("on");
 		}
 	}
 
