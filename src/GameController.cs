@@ -68,7 +68,7 @@ public class GameController : MonoBehaviour {
 
 		}
 		if(reverse){
-			bool gearShifter = gameObject.GetComponent<RCCCarControllerV2>().reverseGear;
+			bool reverseGear = gameObject.GetComponent<RCCCarControllerV2>().reverseGear;
 			if(wheels[0].GetGroundHit(out wheel1) && wheels[1].GetGroundHit(out wheel2) && wheels[2].GetGroundHit(out wheel3) &&wheels[3].GetGroundHit(out wheel4)){
 				
 
@@ -86,7 +86,7 @@ public class GameController : MonoBehaviour {
 
 				// back latches when, in reverse gear, wheels 2 and 3 are on Parking and 0 and 1
 				// are not; filling then needs all four on Parking with back still set.
-				if(gearShifter){
+				if(reverseGear){
 					if (wheel3.collider.gameObject.tag != "Parking" || wheel4.collider.gameObject.tag != "Parking"){
 
 						back = false;
