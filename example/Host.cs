@@ -130,7 +130,7 @@ public static class Host {
 		}
 	}
 
-	static void Level (int argu) {
+	static void Level (int carIndex) {
 		var p = New ("Popwindows").AddComponent<Popwindows> ();
 		p.success = Shown ("success");
 		p.fail = Shown ("fail");
@@ -154,7 +154,7 @@ public static class Host {
 		car.AddComponent<RCCCarControllerV2> ();
 		var g = car.AddComponent<GameController> ();
 		// The car at index 1 of players is the reverse-parking car.
-		g.reverse = argu == 1;
+		g.reverse = carIndex == 1;
 		g.wheels = new WheelCollider[4];
 		for (int i = 0; i < 4; i++) {
 			g.wheels [i] = New ("Wheel" + i).AddComponent<WheelCollider> ();
@@ -172,8 +172,8 @@ public static class Host {
 		g.parkguide = TextOf ("parkguide");
 		g.parkguide.enabled = false;
 		g.health = 200;
-		p.players = new GameObject[argu + 1];
-		p.players [argu] = car;
+		p.players = new GameObject[carIndex + 1];
+		p.players [carIndex] = car;
 
 		parking = New ("Parking", "Parking").AddComponent<Collider> ();
 		road = New ("Road").AddComponent<Collider> ();

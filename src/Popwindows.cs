@@ -38,7 +38,7 @@ public class Popwindows : MonoBehaviour {
 	public AnimationClip clip;
 	public GameObject fadeIn;
 	public Toggle gearShift;
-	int argu;
+	int carIndex;
 	public GameObject Image;
 	public Image bar;
 	public static Popwindows instance = null;
@@ -59,7 +59,7 @@ public class Popwindows : MonoBehaviour {
 		Time.timeScale = 1f;
 		// MadLevel.arguments must parse as an integer, since int.Parse throws otherwise; it
 		// indexes players for the car locked at the end.
-		argu = int.Parse (MadLevel.arguments);
+		carIndex = int.Parse (MadLevel.arguments);
 		success.SetActive (false);
 		pause.SetActive (false);
 		fail.SetActive (false);
@@ -108,7 +108,7 @@ public class Popwindows : MonoBehaviour {
 		}
 		pausebtn .interactable = false;
 		// Control is taken away and the driving UI hidden before the fail panel shows.
-		players [argu].GetComponent<RCCCarControllerV2> ().canControl = false;
+		players [carIndex].GetComponent<RCCCarControllerV2> ().canControl = false;
 		RccCanvas.SetActive (false);
 		StartCoroutine (waitForLevelFail ());
 		gameEnd = true;
@@ -137,7 +137,7 @@ public class Popwindows : MonoBehaviour {
 		oldscore += 1000;
 		PlayerPrefs.SetInt("PlayerScore", oldscore);
 		StartCoroutine (waitForLevelUp ());
-		players [argu].GetComponent<RCCCarControllerV2> ().canControl = false;
+		players [carIndex].GetComponent<RCCCarControllerV2> ().canControl = false;
 		RccCanvas.SetActive (false);
 		gameEnd = true;
 
